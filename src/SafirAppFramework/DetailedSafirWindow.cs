@@ -104,8 +104,9 @@ namespace SafirAppFramework
 
         private void Paint()
         {
-            var background = new SolidColorBrush(IsDarkTheme ? Color.FromRgb(30, 30, 46) : Colors.White);
-            var foreground = IsDarkTheme ? Brushes.WhiteSmoke : Brushes.Black;
+            var dark = IsDarkTheme;
+            var background = new SolidColorBrush(dark ? Color.FromRgb(30, 30, 46) : Colors.White);
+            var foreground = dark ? Brushes.WhiteSmoke : Brushes.Black;
             Background = background;
             Foreground = foreground;
 
@@ -116,7 +117,7 @@ namespace SafirAppFramework
             }
 
             grid.RowBackground = background;
-            themeButton.Content = IsDarkTheme ? "Açık Tema" : "Koyu Tema";
+            themeButton.Content = dark ? "Açık Tema" : "Koyu Tema";
         }
 
         private void ShowModule(SafirModuleDefinition shown)
