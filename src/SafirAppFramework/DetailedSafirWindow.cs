@@ -12,8 +12,6 @@ namespace SafirAppFramework
 {
     public class DetailedSafirWindow : Window
     {
-        private static readonly CultureInfo Turkish = new CultureInfo("tr-TR");
-
         private readonly SafirAppDefinition definition;
         private readonly SafirDataStore store;
         private readonly ListBox moduleList = new ListBox { Width = 240 };
@@ -189,7 +187,7 @@ namespace SafirAppFramework
                         comboBox.SelectedIndex = comboBox.Items.IndexOf(value);
                         break;
                     case DatePicker datePicker:
-                        datePicker.SelectedDate = DateTime.TryParse(value, Turkish, DateTimeStyles.None, out var date) ? date : null;
+                        datePicker.SelectedDate = DateTime.TryParse(value, SafirDataStore.Turkish, DateTimeStyles.None, out var date) ? date : null;
                         break;
                     case TextBox textBox:
                         textBox.Text = value;
@@ -203,7 +201,7 @@ namespace SafirAppFramework
             var record = inputs.ToDictionary(i => i.Key, i => i.Value switch
             {
                 ComboBox comboBox => comboBox.SelectedItem as string ?? "",
-                DatePicker datePicker => datePicker.SelectedDate?.ToString("d", Turkish) ?? "",
+                DatePicker datePicker => datePicker.SelectedDate?.ToString("d", SafirDataStore.Turkish) ?? "",
                 _ => ((TextBox)i.Value).Text,
             });
             var error = store.Save(module, record, editing);

@@ -8,6 +8,8 @@ namespace SafirAppFramework
 {
     public class SafirDataStore
     {
+        internal static readonly CultureInfo Turkish = new CultureInfo("tr-TR");
+
         private readonly string filePath;
         private readonly Dictionary<string, List<Dictionary<string, string>>> records;
 
@@ -53,7 +55,7 @@ namespace SafirAppFramework
                     return $"\"{field.Label}\" alanı boş bırakılamaz.";
                 }
 
-                if (field.Type == "money" && value != "" && !decimal.TryParse(value, NumberStyles.Number, new CultureInfo("tr-TR"), out _))
+                if (field.Type == "money" && value != "" && !decimal.TryParse(value, NumberStyles.Number, Turkish, out _))
                 {
                     return $"\"{field.Label}\" alanına geçerli bir tutar girin (örn. 1.250,50).";
                 }
