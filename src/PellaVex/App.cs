@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Runtime;
 using SafirAppFramework;
 
 namespace PellaVex
