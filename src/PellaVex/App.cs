@@ -32,9 +32,7 @@ namespace PellaVex
 
             SafirLicenseCore.SafirLicense.ValidateLicenseAtStartup("PellaVex", "2.6.0");
 
-            var mainWindow = new MainWindow();
-
-            mainWindow.Show();
+            new MainWindow().Show();
         }
     }
 
